@@ -393,7 +393,7 @@ internal sealed class Inflater
 
       internal void ReadRaw(byte[] buffer, int offset, int count)
       {
-         int read = stream.Read(buffer, offset, count);
+         int read = stream.ReadAtLeast(buffer.AsSpan(offset, count), count, false);
          // Converts bytes to bits so position stays in bit units.
          position += read << 3;
       }
