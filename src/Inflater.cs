@@ -95,7 +95,7 @@ internal sealed class Inflater
          else if (blockType == 2)
          {
             // Fixed-table block shares one prebuilt set of trees.
-            tables = m.ek;
+            tables = DeflateTables.FixedTables;
             storedRemaining = 0;
             blockDone = false;
          }
@@ -105,7 +105,7 @@ internal sealed class Inflater
             CodeEntry[] distanceCodes;
             ReadDynamicTables(input, out literalCodes, out distanceCodes);
             storedRemaining = 0;
-            tables = m.e(literalCodes, distanceCodes);
+            tables = DeflateTables.BuildTables(literalCodes, distanceCodes);
             blockDone = false;
          }
 
@@ -238,7 +238,7 @@ internal sealed class Inflater
       {
          int baseLength;
          int extraBits;
-         m.h(symbol, out baseLength, out extraBits);
+         DeflateTables.GetLengthBase(symbol, out baseLength, out extraBits);
          if (extraBits > 0)
             return baseLength + reader.ReadBits(extraBits);
          return baseLength;
@@ -247,8 +247,8 @@ internal sealed class Inflater
       private static int DecodeDistance(BitReader reader, HuffmanNode tree)
       {
          int code = DecodeSymbol(reader, tree);
-         int baseDistance = m.eo[code];
-         int extraBits = m.ep[code];
+         int baseDistance = DeflateTables.DistanceBase[code];
+         int extraBits = DeflateTables.DistanceExtraBits[code];
          if (extraBits <= 0)
             return baseDistance;
          return baseDistance + reader.ReadBits(extraBits);
@@ -261,15 +261,15 @@ internal sealed class Inflater
          int literalCount = reader.ReadBits(5) + 257;
          int distanceCount = reader.ReadBits(5) + 1;
          int codeLengthCount = reader.ReadBits(4) + 4;
-         int[] order = m.el;
+         int[] order = DeflateTables.CodeLengthOrder;
          int[] codeLengthLengths = new int[19];
 
          // Code-length code lengths arrive in a fixed permuted order; unsent entries stay zero.
          for (int i = 0; i < codeLengthCount; i++)
             codeLengthLengths[order[i]] = reader.ReadBits(3);
 
-         CodeEntry[] codeLengthCodes = m.c(codeLengthLengths);
-         HuffmanNode codeLengthTree = m.f(codeLengthCodes);
+         CodeEntry[] codeLengthCodes = DeflateTables.BuildCodes(codeLengthLengths);
+         HuffmanNode codeLengthTree = DeflateTables.BuildTree(codeLengthCodes);
          // Literal and distance lengths are read as one run, so repeats may cross from one table
          // into the other.
          int[] lengths = ReadCodeLengths(reader, codeLengthTree, literalCount + distanceCount);
@@ -277,12 +277,12 @@ internal sealed class Inflater
          literalCodes = new CodeEntry[literalCount];
          for (int i = 0; i < literalCount; i++)
             literalCodes[i].Value = lengths[i];
-         m.d(literalCodes);
+         DeflateTables.AssignCanonicalCodes(literalCodes);
 
          distanceCodes = new CodeEntry[distanceCount];
          for (int i = 0; i < distanceCount; i++)
             distanceCodes[i].Value = lengths[i + literalCount];
-         m.d(distanceCodes);
+         DeflateTables.AssignCanonicalCodes(distanceCodes);
       }
 
       private static int[] ReadCodeLengths(BitReader reader, HuffmanNode tree, int count)

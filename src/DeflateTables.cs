@@ -1,17 +1,17 @@
 /// <summary>
 /// Tables and canonical Huffman code building for the compressed block types.
 /// </summary>
-internal static class m
+internal static class DeflateTables
 {
    /// <summary>
    /// Positions of the 19 code-length code lengths in the order they arrive in a dynamic header.
    /// </summary>
-   internal static readonly int[] el = { 16, 17, 18, 0, 8, 7, 9, 6, 10, 5, 11, 4, 12, 3, 13, 2, 14, 1, 15 };
+   internal static readonly int[] CodeLengthOrder = { 16, 17, 18, 0, 8, 7, 9, 6, 10, 5, 11, 4, 12, 3, 13, 2, 14, 1, 15 };
 
    /// <summary>
    /// Base distance of distance codes 0 to 29.
    /// </summary>
-   internal static readonly int[] eo =
+   internal static readonly int[] DistanceBase =
    {
       1, 2, 3, 4, 5, 7, 9, 13, 17, 25, 33, 49, 65, 97, 129, 193, 257, 385, 513, 769, 1025, 1537,
       2049, 3073, 4097, 6145, 8193, 12289, 16385, 24577,
@@ -20,7 +20,7 @@ internal static class m
    /// <summary>
    /// Extra bits that follow distance codes 0 to 29.
    /// </summary>
-   internal static readonly int[] ep =
+   internal static readonly int[] DistanceExtraBits =
    {
       0, 0, 0, 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 6, 6, 7, 7, 8, 8, 9, 9, 10, 10, 11, 11, 12, 12, 13, 13,
    };
@@ -28,9 +28,9 @@ internal static class m
    /// <summary>
    /// Trees of the fixed-table block: literal/length lengths 8, 9, 7, 8 and thirty 5-bit distance codes.
    /// </summary>
-   internal static readonly HuffmanTables ek;
+   internal static readonly HuffmanTables FixedTables;
 
-   static m()
+   static DeflateTables()
    {
       int[] literalLengths = new int[288];
       for (int i = 0; i < literalLengths.Length; i++)
@@ -38,13 +38,13 @@ internal static class m
       int[] distanceLengths = new int[30];
       for (int i = 0; i < distanceLengths.Length; i++)
          distanceLengths[i] = 5;
-      ek = e(c(literalLengths), c(distanceLengths));
+      FixedTables = BuildTables(BuildCodes(literalLengths), BuildCodes(distanceLengths));
    }
 
    /// <summary>
    /// Gives the base length and extra-bit count of length symbols 257 to 285.
    /// </summary>
-   internal static void h(int symbol, out int baseLength, out int extraBits)
+   internal static void GetLengthBase(int symbol, out int baseLength, out int extraBits)
    {
       if (symbol < 265)
       {
@@ -67,7 +67,7 @@ internal static class m
    /// <summary>
    /// Turns the bit length held in each Value into Length, and Value into the entry's canonical code.
    /// </summary>
-   internal static void d(CodeEntry[] codes)
+   internal static void AssignCanonicalCodes(CodeEntry[] codes)
    {
       int[] lengthCounts = new int[16];
       foreach (CodeEntry entry in codes)
@@ -88,19 +88,19 @@ internal static class m
    /// <summary>
    /// Builds the canonical codes of the given bit lengths.
    /// </summary>
-   internal static CodeEntry[] c(int[] lengths)
+   internal static CodeEntry[] BuildCodes(int[] lengths)
    {
       CodeEntry[] codes = new CodeEntry[lengths.Length];
       for (int i = 0; i < lengths.Length; i++)
          codes[i].Value = lengths[i];
-      d(codes);
+      AssignCanonicalCodes(codes);
       return codes;
    }
 
    /// <summary>
    /// Builds the decoding tree, following each code from its most significant bit with a set bit to Right.
    /// </summary>
-   internal static HuffmanNode f(CodeEntry[] codes)
+   internal static HuffmanNode BuildTree(CodeEntry[] codes)
    {
       HuffmanNode root = new HuffmanNode();
       for (int i = 0; i < codes.Length; i++)
@@ -125,11 +125,11 @@ internal static class m
    /// <summary>
    /// Builds the literal/length and distance trees of one block.
    /// </summary>
-   internal static HuffmanTables e(CodeEntry[] literalCodes, CodeEntry[] distanceCodes)
+   internal static HuffmanTables BuildTables(CodeEntry[] literalCodes, CodeEntry[] distanceCodes)
    {
       HuffmanTables tables = new HuffmanTables();
-      tables.LiteralTree = f(literalCodes);
-      tables.DistanceTree = f(distanceCodes);
+      tables.LiteralTree = BuildTree(literalCodes);
+      tables.DistanceTree = BuildTree(distanceCodes);
       return tables;
    }
 }
