@@ -35,7 +35,7 @@ internal static class DeflateTables
       int[] literalLengths = new int[288];
       for (int i = 0; i < literalLengths.Length; i++)
          literalLengths[i] = i < 144 ? 8 : i < 256 ? 9 : i < 280 ? 7 : 8;
-      int[] distanceLengths = new int[30];
+      int[] distanceLengths = new int[DistanceBase.Length];
       for (int i = 0; i < distanceLengths.Length; i++)
          distanceLengths[i] = 5;
       FixedTables = BuildTables(BuildCodes(literalLengths), BuildCodes(distanceLengths));
@@ -74,7 +74,7 @@ internal static class DeflateTables
          lengthCounts[entry.Value]++;
 
       // Codes of one length count up from the first free code of that length; length 0 has none.
-      int[] nextCode = new int[16];
+      int[] nextCode = new int[lengthCounts.Length];
       for (int bits = 2; bits < nextCode.Length; bits++)
          nextCode[bits] = (nextCode[bits - 1] + lengthCounts[bits - 1]) << 1;
 

@@ -202,7 +202,7 @@ internal sealed class Inflater
          byte[] buffer = new byte[1024];
          while (count > 0)
          {
-            int read = Read(buffer, 0, Math.Min(1024, count));
+            int read = Read(buffer, 0, Math.Min(buffer.Length, count));
             if (read <= 0)
                break;
             count -= read;
@@ -216,7 +216,7 @@ internal sealed class Inflater
       public void Flush()
       {
          byte[] buffer = new byte[1024];
-         while (Read(buffer, 0, 1024) > 0)
+         while (Read(buffer, 0, buffer.Length) > 0)
          {
          }
       }
@@ -261,12 +261,11 @@ internal sealed class Inflater
          int literalCount = reader.ReadBits(5) + 257;
          int distanceCount = reader.ReadBits(5) + 1;
          int codeLengthCount = reader.ReadBits(4) + 4;
-         int[] order = DeflateTables.CodeLengthOrder;
-         int[] codeLengthLengths = new int[19];
+         int[] codeLengthLengths = new int[DeflateTables.CodeLengthOrder.Length];
 
          // Code-length code lengths arrive in a fixed permuted order; unsent entries stay zero.
          for (int i = 0; i < codeLengthCount; i++)
-            codeLengthLengths[order[i]] = reader.ReadBits(3);
+            codeLengthLengths[DeflateTables.CodeLengthOrder[i]] = reader.ReadBits(3);
 
          CodeEntry[] codeLengthCodes = DeflateTables.BuildCodes(codeLengthLengths);
          HuffmanNode codeLengthTree = DeflateTables.BuildTree(codeLengthCodes);
