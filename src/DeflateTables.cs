@@ -6,7 +6,10 @@ internal static class DeflateTables
    /// <summary>
    /// Positions of the 19 code-length code lengths in the order they arrive in a dynamic header.
    /// </summary>
-   internal static readonly int[] CodeLengthOrder = { 16, 17, 18, 0, 8, 7, 9, 6, 10, 5, 11, 4, 12, 3, 13, 2, 14, 1, 15 };
+   internal static readonly int[] CodeLengthOrder =
+   {
+      16, 17, 18, 0, 8, 7, 9, 6, 10, 5, 11, 4, 12, 3, 13, 2, 14, 1, 15,
+   };
 
    /// <summary>
    /// Base distance of distance codes 0 to 29.
