@@ -108,6 +108,10 @@ internal sealed class Inflater
             tables = DeflateTables.BuildTables(literalCodes, distanceCodes);
             blockDone = false;
          }
+         else
+         {
+            throw new InvalidDataException("Invalid block type.");
+         }
 
          blockEnd = input.position;
          return true;
@@ -392,7 +396,7 @@ internal sealed class Inflater
 
       internal void ReadRaw(byte[] buffer, int offset, int count)
       {
-         int read = stream.ReadAtLeast(buffer.AsSpan(offset, count), count, false);
+         int read = stream.ReadAtLeast(buffer.AsSpan(offset, count), count);
          // Converts bytes to bits so position stays in bit units.
          position += read << 3;
       }
